@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EnemyFOV : FOV {
+    private void Start() {
+        StartCoroutine(FindTargetsWithDelay());
+    }
+}

@@ -1,0 +1,20 @@
+using Mirror;
+using UnityEngine;
+
+public class EnemyNoiseListener : NoiseListener {
+    private EnemyAI _enemyAI;
+    
+    private void Start() {
+        _enemyAI = GetComponent<EnemyAI>();
+    }
+
+    [Server]
+    public override void DetectNoise(Vector3 noisePosition) {
+        if (!isServer) return;
+        
+        lastHeardPosition = noisePosition;
+        Debug.Log("Detect Noise");
+        
+        _enemyAI.HandleNoiseDetected(lastHeardPosition);
+    }
+}
