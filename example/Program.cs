@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-//Does the engine's part: loads the dungeon scene, starts the host and runs frames, printing the enemy's state text as it changes
+//The engine's part: load the dungeon scene, start the host, run frames
 float seconds = args.Length > 0 ? float.Parse(args[0]) : 30f;
 DungeonScene scene = DungeonScene.Load();
 scene.NetworkManager.StartHost();

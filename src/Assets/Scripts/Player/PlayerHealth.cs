@@ -17,6 +17,7 @@ public class PlayerHealth : NetworkBehaviour
     public void TakeDamage(int damage)
     {
         currentHealth -= damage;
+        Debug.Log($"Player took {damage} damage, {currentHealth} health left");
         if (currentHealth <= 0)
         {
             _playerMovement.CurrentState = PlayerMovement.PlayerState.Death;

@@ -21,6 +21,7 @@ public class PlayerRagdoll : NetworkBehaviour
     public void CmdEnableRagdoll()
     {
         SetRagdollEnabled(true);
+        Debug.Log("Player ragdoll enabled");
         //A dead player stays dead, and a knocked down one gets up on the first timer
         if (_playerMovement.CurrentState != PlayerMovement.PlayerState.Idle) return;
         _playerMovement.CurrentState = PlayerMovement.PlayerState.Ragdoll;
