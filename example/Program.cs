@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-//The engine's part: load the dungeon scene, start the host, run frames
 float seconds = args.Length > 0 ? float.Parse(args[0]) : 30f;
 DungeonScene scene = DungeonScene.Load();
 scene.NetworkManager.StartHost();

@@ -6,7 +6,6 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-//Each test starts a fresh play session and loads the dungeon scene as the example does
 public abstract class DungeonTest
 {
     private readonly StringWriter _log = new StringWriter();

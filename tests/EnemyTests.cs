@@ -123,6 +123,8 @@ public class EnemyTests : DungeonTest
         var heard = new Vector3(0, 0, -5);
         StartHost(heard);
         NoiseEmitter emitter = Player.GetComponent<NoiseEmitter>();
+        Scene.Enemy.GetComponent<NavMeshAgent>().SetDestination(Vector3.zero);
+        PlayerLoop.Frame();
         emitter.EmitSound(8);
         Assert.Equal(Investigate, EnemyState);
         Assert.Equal(heard, Scene.Enemy.GetComponent<EnemyNoiseListener>().lastHeardPosition);

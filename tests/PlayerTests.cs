@@ -5,23 +5,23 @@ using static PlayerMovement.PlayerState;
 
 public class PlayerTests : DungeonTest
 {
-    //Puts an object against a body for one frame and gives back the point where they touch
+    //Puts an object against a body for one frame and gives back the direction from it to where they touch
     private static Vector3 Touch(Component thrown, Rigidbody body)
     {
         thrown.transform.position = body.transform.position + new Vector3(0, 0.5f, 0.5f);
         PlayerLoop.Frame();
-        return body.GetComponent<Collider>().ClosestPoint(thrown.transform.position);
+        return (body.GetComponent<Collider>().ClosestPoint(thrown.transform.position) - thrown.transform.position).normalized;
     }
 
     private void HitEnemyThenPlayerThenGround(Object thrown, float enemyPush, float playerPush)
     {
         Assert.True(thrown.isInMotion);
-        Vector3 contact = Touch(thrown, EnemyBone);
+        Vector3 direction = Touch(thrown, EnemyBone);
         Assert.Equal(EnemyAI.EnemyState.Ragdoll, EnemyState);
-        Assert.Equal(contact * enemyPush, EnemyBone.velocity);
-        contact = Touch(thrown, PlayerHips);
+        Assert.Equal(direction * enemyPush, EnemyBone.velocity);
+        direction = Touch(thrown, PlayerHips);
         Assert.Equal(Ragdoll, PlayerState);
-        Assert.Equal(contact * playerPush, PlayerHips.velocity);
+        Assert.Equal(direction * playerPush, PlayerHips.velocity);
         thrown.transform.position = new Vector3(0, 0, -20);
         PlayerLoop.Frame();
         Assert.False(thrown.isInMotion);

@@ -20,6 +20,7 @@ public class WorldTests : DungeonTest
         Input.SetKey(KeyCode.Q, true);
         PlayerLoop.Frame();
         Assert.True(camera.forward.x > 0);
+        Assert.Equal(0, otherPlayer.GetComponentInChildren<CameraMovement>().transform.forward.x);
         Assert.Equal(camera.forward.x, orientation.forward.x, 4);
         Input.SetKey(KeyCode.Q, false);
         Input.SetKey(KeyCode.E, true);

@@ -30,12 +30,12 @@ public class LargeObject : Object
         if (col.gameObject.layer == 8)
         {
             col.gameObject.GetComponentInParent<EnemyRagdoll>().CmdEnableRagdoll();
-            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition(contactPoint * 30f, contactPoint, ForceMode.Impulse);
+            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition((contactPoint - transform.position).normalized * 30f, contactPoint, ForceMode.Impulse);
         }
         if (col.gameObject.layer == 9 && col.gameObject.GetComponentInParent<PlayerRagdoll>() != null)
         {
             col.gameObject.GetComponentInParent<PlayerRagdoll>().CmdEnableRagdoll();
-            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition(contactPoint * 10f, contactPoint, ForceMode.Impulse);
+            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition((contactPoint - transform.position).normalized * 10f, contactPoint, ForceMode.Impulse);
         }
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in for Cinemachine 2, written for this project: no renderer.
-using System.Linq;
+// Stand-in for Cinemachine 2, written for this project: no renderer; the body is the only stage.
 using UnityEngine;
 
 namespace Cinemachine;
@@ -11,17 +10,12 @@ public static class CinemachineCore
 
 public class CinemachineVirtualCamera : MonoBehaviour
 {
-    public CinemachineComponentBase GetCinemachineComponent(CinemachineCore.Stage stage) =>
-        gameObject.components.OfType<CinemachineComponentBase>().FirstOrDefault(c => c.Stage == stage);
+    public CinemachineComponentBase GetCinemachineComponent(CinemachineCore.Stage stage) => GetComponent<CinemachineComponentBase>();
 }
 
-public abstract class CinemachineComponentBase : MonoBehaviour
-{
-    public abstract CinemachineCore.Stage Stage { get; }
-}
+public abstract class CinemachineComponentBase : MonoBehaviour { }
 
 public class CinemachineFramingTransposer : CinemachineComponentBase
 {
     public float m_CameraDistance = 10;
-    public override CinemachineCore.Stage Stage => CinemachineCore.Stage.Body;
 }

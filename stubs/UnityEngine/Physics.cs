@@ -22,18 +22,16 @@ public class SphereCollider : Collider
     public float radius = 0.5f;
 }
 
-public enum ForceMode { Force, Impulse }
+public enum ForceMode { Impulse }
 
 public class Rigidbody : Component
 {
     public bool isKinematic;
     public Vector3 velocity;
-    public float mass = 1;
 
-    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
-        velocity += force * (mode == ForceMode.Impulse ? 1 : Time.deltaTime) / mass;
+    public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
 
-    public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
+    public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
 }
 
 public struct RaycastHit
@@ -82,7 +80,6 @@ public static class Physics
         return hitInfo.collider;
     }
 
-    // Sends the messages of colliders that start to overlap this frame.
     internal static void Contacts()
     {
         Collider[] colliders = Enabled(-1).ToArray();

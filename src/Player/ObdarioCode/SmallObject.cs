@@ -26,12 +26,12 @@ public class SmallObject : Object
         if (col.gameObject.layer == 8)
         {
             col.gameObject.GetComponentInParent<EnemyRagdoll>().CmdEnableRagdoll();
-            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition(contactPoint * 15f, contactPoint, ForceMode.Impulse);
+            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition((contactPoint - transform.position).normalized * 15f, contactPoint, ForceMode.Impulse);
         }
         if (col.gameObject.layer == 9 && col.gameObject.GetComponentInParent<PlayerRagdoll>() != null)
         {
             col.gameObject.GetComponentInParent<PlayerRagdoll>().CmdEnableRagdoll();
-            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition(contactPoint * 5f, contactPoint, ForceMode.Impulse);
+            col.gameObject.GetComponent<Rigidbody>().AddForceAtPosition((contactPoint - transform.position).normalized * 5f, contactPoint, ForceMode.Impulse);
         }
     }
 }
