@@ -72,10 +72,10 @@ public class CameraMovement : NetworkBehaviour
     //Zooming in and out of the game
     private void HandleCameraZoom()
     {
-        if (_componentBase is CinemachineFramingTransposer)
+        if (_componentBase is CinemachineFramingTransposer framingTransposer)
         {
             //Check out https://docs.unity3d.com/Packages/com.unity.cinemachine@2.8/api/Cinemachine.CinemachineFramingTransposer.html to see components of the Framing Transposer
-            (_componentBase as CinemachineFramingTransposer).m_CameraDistance += (Input.GetAxis("Mouse ScrollWheel") * -zoomSpeed);
+            framingTransposer.m_CameraDistance += (Input.GetAxis("Mouse ScrollWheel") * -zoomSpeed);
         }
     }
 }
