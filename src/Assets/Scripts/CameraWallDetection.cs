@@ -25,7 +25,6 @@ public class CameraWallDetection : MonoBehaviour
         }
 
         Vector3 raycastDirection = player.position - Camera.main.transform.position;
-        Vector3 camForward = Camera.main.transform.forward;
         float raycastDistance = raycastDirection.magnitude;
         RaycastHit hit;
 

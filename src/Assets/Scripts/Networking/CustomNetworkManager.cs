@@ -41,7 +41,6 @@ public class CustomNetworkManager : NetworkManager
     public override void OnServerAddPlayer(NetworkConnectionToClient conn)
     {
         base.OnServerAddPlayer(conn);
-        GameObject player = conn.identity.gameObject;
         Debug.Log($"SERVER: Player joined with ID: {conn.connectionId}");
     }
 
