@@ -22,11 +22,11 @@ public class DungeonHandler : MonoBehaviour
         }
     }
 
-    public void HideAllButCurrentRooms(List<RoomHandler> roomsToHide)
+    public void HideAllButCurrentRooms(List<RoomHandler> currentRooms)
     {
         foreach (var room in rooms)
         {
-            if (!roomsToHide.Contains(room))
+            if (!currentRooms.Contains(room))
             {
                 room.HideRoom();
             }
